@@ -1,0 +1,11 @@
+namespace OzHardwareSimulator.DevicePanel
+{
+    public partial class FooDevicePanel
+    {
+        public FooDevicePanel()
+        {
+            InitializeComponent();
+            TitleText = "Foo";
+        }
+    }
+}

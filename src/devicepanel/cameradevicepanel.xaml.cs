@@ -1,0 +1,40 @@
+using System.Windows;
+using System.Windows.Media.Imaging;
+using RalvonoProtocolCodec.Packet;
+using System;
+
+namespace OzHardwareSimulator.DevicePanel
+{
+    /// <summary>
+    /// CameraDevicePanel.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class CameraDevicePanel : BaseDevicePanel
+    {
+        public CameraDevicePanel()
+        {
+            InitializeComponent();
+
+            this.TitleText = "Camera";
+        }
+
+        public void DisplayImage(CameraPacket packet)
+        {
+            try
+            {
+                if (packet != null)
+                {
+                    WriteableBitmap wb = new WriteableBitmap((int)packet.Width, (int)packet.Height, 96.0, 96.0, System.Windows.Media.PixelFormats.Rgb24, null);
+                    wb.WritePixels(new Int32Rect(0, 0, (int)packet.Width, (int)packet.Height), packet.RawImage, (int)packet.Width * 3, 0);
+                    this.CameraImage.Source = wb;
+                    String tsString = packet.Time.ToString("yyyy'/'MM'/'dd") + " " + packet.Time.ToString("HH:mm:ss:fff"); ;
+                    this.TsTextBox.Text = tsString;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
+        }
+           
+    }
+}

@@ -1,0 +1,55 @@
+using System.Threading;
+using RalvonoProtocolCodec.Packet;
+using OzHardwareSimulator.Common;
+using OzHardwareSimulator.DevicePanel;
+
+
+namespace OzHardwareSimulator.device
+{
+    public class SpeakerDevice : SimulatedDevice
+    {
+        public SpeakerPacket LastSpeakerPacket { get; set; }
+
+       
+
+        public SpeakerDevice()
+        {       
+            SimulatedDeviceEnum = SimulatedDeviceEnum.SCREEN_DEVICE;
+        }
+
+
+        protected override void IAPacketReceived(BasePacket packet)
+        {
+            LastSpeakerPacket = (SpeakerPacket)packet;
+        }
+
+        protected override void HardwarePacketReceived(BasePacket packet)
+        {
+           
+        }
+
+
+        public override void RefreshPanel()
+        {
+        }
+
+
+        protected override void SimulationThreadRun()
+        {
+            while (!SimulationAskedStop)
+            {
+                Thread.Sleep(100);
+            }
+        }
+
+        protected override void SimulationStarted()
+        {
+            
+        }
+
+        protected override void SimulationStopped()
+        {
+           
+        }
+    }
+}
