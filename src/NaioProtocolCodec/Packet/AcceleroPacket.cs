@@ -1,0 +1,6 @@
+namespace NaioProtocolCodec.Packet
+{
+    public class AcceleroPacket : BasePacket
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NaioProtocolCodec.Packet
+{
+    public class ActuatorPacket : BasePacket
+    {
+    }
+}
