@@ -10,7 +10,7 @@ namespace OzHardwareSimulator.DevicePanel
         #region Data members
 
         public static readonly DependencyProperty IALCMProperty =
-            DependencyProperty.Register("IALCM", typeof (int), typeof (MotorsDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("IALCM", typeof (int), typeof (MotorsDevicePanel), new PropertyMetadata(0));
 
         public int IALCM
         {
@@ -20,7 +20,7 @@ namespace OzHardwareSimulator.DevicePanel
 
         public static readonly DependencyProperty IALCMTimeProperty =
             DependencyProperty.Register("IALCMTime", typeof (DateTime), typeof (MotorsDevicePanel),
-                                        new PropertyMetadata(null));
+                                        new PropertyMetadata(DateTime.MinValue));
 
         public DateTime IALCMTime
         {
@@ -29,7 +29,7 @@ namespace OzHardwareSimulator.DevicePanel
         }
 
         public static readonly DependencyProperty IARCMProperty =
-            DependencyProperty.Register("IARCM", typeof (int), typeof (MotorsDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("IARCM", typeof (int), typeof (MotorsDevicePanel), new PropertyMetadata(0));
 
         public int IARCM
         {
@@ -39,7 +39,7 @@ namespace OzHardwareSimulator.DevicePanel
 
         public static readonly DependencyProperty IARCMTimeProperty =
             DependencyProperty.Register("IARCMTime", typeof (DateTime), typeof (MotorsDevicePanel),
-                                        new PropertyMetadata(null));
+                                        new PropertyMetadata(DateTime.MinValue));
 
         public DateTime IARCMTime
         {

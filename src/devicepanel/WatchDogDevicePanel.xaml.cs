@@ -7,7 +7,7 @@ namespace OzHardwareSimulator.DevicePanel
         #region Data members & Properties
 
         public static readonly DependencyProperty HardwareClockProperty =
-           DependencyProperty.Register("HardwareClock", typeof(System.DateTime), typeof(WatchDogDevicePanel), new PropertyMetadata(null));
+           DependencyProperty.Register("HardwareClock", typeof(System.DateTime), typeof(WatchDogDevicePanel), new PropertyMetadata(System.DateTime.MinValue));
 
         public System.DateTime HardwareClock
         {
@@ -23,7 +23,7 @@ namespace OzHardwareSimulator.DevicePanel
         }
 
         public static readonly DependencyProperty HardwareFreeMemoryProperty =
-            DependencyProperty.Register("HardwareFreeMemory", typeof(long), typeof(WatchDogDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareFreeMemory", typeof(long), typeof(WatchDogDevicePanel), new PropertyMetadata(0L));
 
         public long HardwareFreeMemory
         {
@@ -39,7 +39,7 @@ namespace OzHardwareSimulator.DevicePanel
         }
 
         public static readonly DependencyProperty HardwareFreeHDProperty =
-            DependencyProperty.Register("HardwareFreeHd", typeof(long), typeof(WatchDogDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareFreeHd", typeof(long), typeof(WatchDogDevicePanel), new PropertyMetadata(0L));
 
         public long HardwareFreeHd
         {
@@ -55,7 +55,7 @@ namespace OzHardwareSimulator.DevicePanel
         }
 
         public static readonly DependencyProperty HardwareCpuUsageProperty =
-           DependencyProperty.Register("HardwareCpuUsage", typeof(byte), typeof(WatchDogDevicePanel), new PropertyMetadata(null));
+           DependencyProperty.Register("HardwareCpuUsage", typeof(byte), typeof(WatchDogDevicePanel), new PropertyMetadata((byte)0));
 
         public byte HardwareCpuUsage
         {

@@ -9,10 +9,10 @@ namespace OzHardwareSimulator.DevicePanel
     public partial class BearingDevicePanel : BaseDevicePanel
     {
         public static readonly DependencyProperty HardwareBearingProperty =
-            DependencyProperty.Register("HardwareBearing", typeof(Double), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareBearing", typeof(Double), typeof(BaseDevicePanel), new PropertyMetadata(0.0));
 
         public static readonly DependencyProperty HardwareBearingTimeProperty =
-            DependencyProperty.Register("HardwareBearingTime", typeof(DateTime), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareBearingTime", typeof(DateTime), typeof(BaseDevicePanel), new PropertyMetadata(DateTime.MinValue));
 
         public double HardwareBearing
         { 

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 using System;
 
 namespace OzHardwareSimulator.DevicePanel

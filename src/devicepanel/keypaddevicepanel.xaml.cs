@@ -31,9 +31,9 @@ namespace OzHardwareSimulator.DevicePanel
             this.IAPortTextBox.Text = "3342";
         }
 
-        private RalvonoProtocolCodec.Packet.KeypadPacket CreateKeypadPacket(Boolean cancel, Boolean validate, Boolean minus, Boolean plus, Boolean left, Boolean right)
+        private NaioProtocolCodec.Packet.KeypadPacket CreateKeypadPacket(Boolean cancel, Boolean validate, Boolean minus, Boolean plus, Boolean left, Boolean right)
         {
-            RalvonoProtocolCodec.Packet.KeypadPacket packet = new RalvonoProtocolCodec.Packet.KeypadPacket();
+            NaioProtocolCodec.Packet.KeypadPacket packet = new NaioProtocolCodec.Packet.KeypadPacket();
             packet.Time = DateTime.UtcNow;
 
             packet.CancelButton = cancel;

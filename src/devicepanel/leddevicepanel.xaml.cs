@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 
 namespace OzHardwareSimulator.DevicePanel
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 
 namespace OzHardwareSimulator.DevicePanel
 {
@@ -11,19 +11,19 @@ namespace OzHardwareSimulator.DevicePanel
     public partial class OdoDevicePanel : BaseDevicePanel
     {
         public static readonly DependencyProperty HardwareFRProperty =
-            DependencyProperty.Register("HardwareFR", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareFR", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata((byte)0));
 
         public static readonly DependencyProperty HardwareFLProperty =
-            DependencyProperty.Register("HardwareFL", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareFL", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata((byte)0));
 
         public static readonly DependencyProperty HardwareRLProperty =
-            DependencyProperty.Register("HardwareRL", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareRL", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata((byte)0));
 
         public static readonly DependencyProperty HardwareRRProperty =
-            DependencyProperty.Register("HardwareRR", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareRR", typeof(Byte), typeof(BaseDevicePanel), new PropertyMetadata((byte)0));
 
         public static readonly DependencyProperty HardwareTimeProperty =
-            DependencyProperty.Register("HardwareTime", typeof(DateTime), typeof(BaseDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("HardwareTime", typeof(DateTime), typeof(BaseDevicePanel), new PropertyMetadata(DateTime.MinValue));
 
         public Byte HardwareFR
         {

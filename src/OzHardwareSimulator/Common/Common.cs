@@ -29,6 +29,23 @@ namespace OzHardwareSimulator.Common
         #endregion
     }
 
+    public enum ConnectionStatusEnum
+    {
+        Disconnected,
+        Disconnecting,
+        Connecting,
+        Connected,
+        Error
+    }
+
+    public enum SimulationStatusEnum
+    {
+        Start,
+        Starting,
+        Stop,
+        Stopping
+    }
+
     public class SimulatedDeviceEnum
     {
         public string Name { get; set; }

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using NaioProtocolCodec.Packet;
 using OzHardwareSimulator.Common;
 
 namespace OzHardwareSimulator.DevicePanel
@@ -54,7 +55,7 @@ namespace OzHardwareSimulator.DevicePanel
 
 		public static readonly DependencyProperty HardwarePortTextProperty =
 			DependencyProperty.Register("HardwarePortText", typeof(int),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(0));
 
 		public static readonly DependencyProperty HardwareSocketButtonTextProperty =
 			DependencyProperty.Register("HardwareSocketButtonText", typeof(string),
@@ -70,7 +71,7 @@ namespace OzHardwareSimulator.DevicePanel
 
 		public static readonly DependencyProperty IAPortTextProperty =
 			DependencyProperty.Register("IAPortText", typeof(int),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(0));
 
 		public static readonly DependencyProperty IASocketButtonTextProperty =
 			DependencyProperty.Register("IASocketButtonText", typeof(string),
@@ -94,19 +95,19 @@ namespace OzHardwareSimulator.DevicePanel
 
 		public static readonly DependencyProperty HardwareHostEnabledProperty =
 			DependencyProperty.Register("HardwareHostEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty HardwareSocketButtonEnabledProperty =
 			DependencyProperty.Register("HardwareSocketButtonEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty IAPortEnabledProperty =
 			DependencyProperty.Register("IAPortEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty IASocketButtonEnabledProperty =
 			DependencyProperty.Register("IASocketButtonEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty IASocketClientImageSourceProperty =
 			DependencyProperty.Register("IASocketClientImageSource", typeof(string),
@@ -114,7 +115,7 @@ namespace OzHardwareSimulator.DevicePanel
 
 		public static readonly DependencyProperty SimulationButtonEnabledProperty =
 			DependencyProperty.Register("SimulationButtonEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty HardwareMessageTextProperty =
 			DependencyProperty.Register("HardwareMessageText", typeof(string),
@@ -126,11 +127,11 @@ namespace OzHardwareSimulator.DevicePanel
 
 		public static readonly DependencyProperty HardwareMessageEnabledProperty =
 			DependencyProperty.Register("HardwareMessageEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty IAMessageEnabledProperty =
 			DependencyProperty.Register("IAMessageEnabled", typeof(bool),
-			typeof(BaseDevicePanel), new PropertyMetadata(null));
+			typeof(BaseDevicePanel), new PropertyMetadata(false));
 
 
 		public SimulatedDevice SimulatedDevice { get; set; }
@@ -322,12 +323,12 @@ namespace OzHardwareSimulator.DevicePanel
 
 		private void HardwareMessageButton_Click(object sender, RoutedEventArgs e)
 		{
-			
+			SimulatedDevice.SendHardwareMessage(new LogPacket { Time = DateTime.UtcNow, Message = HardwareMessageText });
 		}
 
 		private void IAMessageButton_Click(object sender, RoutedEventArgs e)
 		{
-			
+			SimulatedDevice.SendIAMessage(new LogPacket { Time = DateTime.UtcNow, Message = IAMessageText });
 		}
 
         private void DefineButtonsEvents()

@@ -1,5 +1,5 @@
 using System;
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Threading;

@@ -12,7 +12,7 @@ namespace OzHardwareSimulator.Network
 {
     public class AsynchronousClient
     {
-        private static ManualResetEvent connectDone = new ManualResetEvent(false);
+        private ManualResetEvent connectDone;
         private static ManualResetEvent sendDone = new ManualResetEvent(false);
         private static ManualResetEvent receiveDone = new ManualResetEvent(false);
         private static String response = String.Empty;
@@ -194,6 +194,7 @@ namespace OzHardwareSimulator.Network
                     SocketType.Stream, ProtocolType.Tcp);
                 ClientHandler.Blocking = false;
 
+                connectDone = new ManualResetEvent(false);
                 ClientHandler.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), ClientHandler);
                 connectDone.WaitOne();
 

@@ -1,5 +1,5 @@
 using System.Threading;
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 using OzHardwareSimulator.Common;
 using OzHardwareSimulator.DevicePanel;
 

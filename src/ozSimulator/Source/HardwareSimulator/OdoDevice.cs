@@ -1,8 +1,8 @@
 using System;
 using System.Threading;
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 using OzHardwareSimulator.Common;
-using OzHardwareSimulator.Common.Geo;
+using static OzHardwareSimulator.Common.Geo;
 
 
 
@@ -38,12 +38,12 @@ namespace OzHardwareSimulator.device
 
 
 
-        protected override void IAPacketReceived(RalvonoProtocolCodec.Packet.BasePacket packet)
+        protected override void IAPacketReceived(NaioProtocolCodec.Packet.BasePacket packet)
         {
            
         }
 
-        protected override void HardwarePacketReceived(RalvonoProtocolCodec.Packet.BasePacket packet)
+        protected override void HardwarePacketReceived(NaioProtocolCodec.Packet.BasePacket packet)
         {
            
             LastHardwarePacket = (OdoPacket)packet;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 using OzHardwareSimulator.Common;
 using OzHardwareSimulator.DevicePanel;
 using OzHardwareSimulator.Network;

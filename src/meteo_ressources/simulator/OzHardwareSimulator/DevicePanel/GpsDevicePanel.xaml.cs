@@ -1,6 +1,6 @@
 using GMap.NET.MapProviders;
 using GMap.NET.WindowsPresentation;
-using RalvonoProtocolCodec.Packet;
+using NaioProtocolCodec.Packet;
 using OzHardwareSimulator.Common;
 using OzHardwareSimulator.device;
 using System;
@@ -54,19 +54,19 @@ namespace OzHardwareSimulator.DevicePanel
 
         // Dependency properties
         public static readonly DependencyProperty GpsTimeProperty =
-            DependencyProperty.Register("GpsTime", typeof(DateTime), typeof(GpsDevicePanel), new PropertyMetadata(null));
+            DependencyProperty.Register("GpsTime", typeof(DateTime), typeof(GpsDevicePanel), new PropertyMetadata(DateTime.MinValue));
 
         public static readonly DependencyProperty GpsLatProperty =
-                DependencyProperty.Register("GpsLat", typeof(double), typeof(GpsDevicePanel), new PropertyMetadata(null));
+                DependencyProperty.Register("GpsLat", typeof(double), typeof(GpsDevicePanel), new PropertyMetadata(0.0));
 
         public static readonly DependencyProperty GpsLonProperty =
-                DependencyProperty.Register("GpsLon", typeof(double), typeof(GpsDevicePanel), new PropertyMetadata(null));
+                DependencyProperty.Register("GpsLon", typeof(double), typeof(GpsDevicePanel), new PropertyMetadata(0.0));
 
         public static readonly DependencyProperty GpsAltProperty =
-                DependencyProperty.Register("GpsAlt", typeof(double), typeof(GpsDevicePanel), new PropertyMetadata(null));
+                DependencyProperty.Register("GpsAlt", typeof(double), typeof(GpsDevicePanel), new PropertyMetadata(0.0));
 
         public static readonly DependencyProperty GpsFixProperty =
-                DependencyProperty.Register("GpsFix", typeof(byte), typeof(GpsDevicePanel), new PropertyMetadata(null));
+                DependencyProperty.Register("GpsFix", typeof(byte), typeof(GpsDevicePanel), new PropertyMetadata((byte)0));
 
         public static readonly DependencyProperty GMapProviderProperty =
                 DependencyProperty.Register("GMapProvider", typeof(GMapProvider), typeof(GpsDevicePanel), new PropertyMetadata(null));
