@@ -79,6 +79,19 @@ namespace OzHardwareSimulator.Common
             OdoTs = ts;
         }
 
+        // Moves the robot by the motors' commands for that duration: forward by their mean,
+        // turning clockwise by half of their difference, as the motors' model says.
+        public void Move(double leftCommand, double rightCommand, double durationInMs)
+        {
+            double seconds = durationInMs / 1000.0;
+            double distanceInCm = (leftCommand + rightCommand) / 2 * Common.MOTORS_MODEL_DISTANCE_FACTOR * seconds;
+            double degree = (leftCommand - rightCommand) / 2 * Common.MOTORS_MODEL_DEGREE_FACTOR * seconds;
+
+            Geo.LatLonPosition center = Geo.GetPointFromPointBearingAndDistance(RobotCenterPosition.Lat,
+                RobotCenterPosition.Lon, Bearing, distanceInCm / 100000.0);
+            SetRobotPosition(center.Lat, center.Lon, Geo.AddDegreeOnBearing(Bearing, degree), Ts.AddMilliseconds(durationInMs));
+        }
+
         public void SetRobotPosition(double latRobotCenterPosition, double lonRobotCenterPosition,
             double forwardBearing, DateTime ts)
         {

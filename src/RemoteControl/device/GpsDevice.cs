@@ -1,5 +1,6 @@
 using OzHardwareSimulator.Common;
 using NaioProtocolCodec.Packet;
+using OzHardwareSimulator.DevicePanel;
 using System;
 using System.Collections.Generic;
 using LatLonPosition = OzHardwareSimulator.Common.Geo.LatLonPosition;
@@ -40,6 +41,8 @@ namespace OzHardwareSimulator.device
 
         public override void RefreshPanel()
         {
+            ((GpsDevicePanel)BasePanel).RefreshGps(LastHardwarePacket);
+            ((GpsDevicePanel)BasePanel).RefreshMap(LastHardwarePacket);
         }
 
         protected override void SimulationThreadRun()

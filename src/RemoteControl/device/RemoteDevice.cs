@@ -90,8 +90,8 @@ namespace OzHardwareSimulator.device
                         rp.R2 = (byte)(SL * 1.27 + 127);
                         rp.L1 = LB;
                         rp.L3 = PY;
-                        rp.L1 = RB;
-                        rp.L3 = PX;
+                        rp.R1 = RB;
+                        rp.R3 = PX;
                         //Accelerometers
                         rp.AccelX = (byte)0;
                         rp.AccelY = (byte)0;

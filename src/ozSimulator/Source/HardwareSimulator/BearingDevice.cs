@@ -48,6 +48,7 @@ namespace OzHardwareSimulator.device
 
         public override void RefreshPanel()
         {
+            ((BearingDevicePanel)BasePanel).RefreshBearing(BearingTime, Bearing);
         }
 
 

@@ -34,9 +34,7 @@ namespace OzHardwareSimulator.device
 
         public override void RefreshPanel()
         {
-          
-
-          
+            ((CameraDevicePanel)BasePanel).DisplayImage(LastHardwarePacket);
         }
 
 

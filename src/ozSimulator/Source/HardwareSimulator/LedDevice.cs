@@ -31,6 +31,10 @@ namespace OzHardwareSimulator.device
 
         public override void RefreshPanel()
         {
+            if (LastLedPacket != null)
+            {
+                ((LedDevicePanel)BasePanel).SetLedStatusAndColor(LastLedPacket);
+            }
         }
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using NaioProtocolCodec.Packet;
 using OzHardwareSimulator.Common;
+using OzHardwareSimulator.DevicePanel;
 using static OzHardwareSimulator.Common.Geo;
 
 
@@ -52,6 +53,7 @@ namespace OzHardwareSimulator.device
 
         public override void RefreshPanel()
         {
+            ((OdoDevicePanel)BasePanel).DisplayOdo(LastHardwarePacket);
         }
 
         #endregion

@@ -31,6 +31,10 @@ namespace OzHardwareSimulator.device
 
         public override void RefreshPanel()
         {
+            if (LastScreenPacket != null)
+            {
+                ((ScreenDevicePanel)BasePanel).DisplayScreen(LastScreenPacket.Line1, LastScreenPacket.Line2);
+            }
         }
 
 

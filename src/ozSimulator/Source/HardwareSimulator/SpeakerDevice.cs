@@ -14,13 +14,14 @@ namespace OzHardwareSimulator.device
 
         public SpeakerDevice()
         {       
-            SimulatedDeviceEnum = SimulatedDeviceEnum.SCREEN_DEVICE;
+            SimulatedDeviceEnum = SimulatedDeviceEnum.SPEAKER_DEVICE;
         }
 
 
         protected override void IAPacketReceived(BasePacket packet)
         {
             LastSpeakerPacket = (SpeakerPacket)packet;
+            ((SpeakerDevicePanel)BasePanel).DoBeep(LastSpeakerPacket);
         }
 
         protected override void HardwarePacketReceived(BasePacket packet)
