@@ -14,6 +14,9 @@ namespace NaioProtocolCodec
 
         internal const int HeaderLength = 9;
 
+        // Above any packet's payload: a 4096 x 4096 camera image takes 48 MB
+        internal const int MaxPayloadLength = 64 * 1024 * 1024;
+
         // A packet type's id is its index in this list.
         internal static readonly Type[] PacketTypes =
         {
@@ -56,6 +59,12 @@ namespace NaioProtocolCodec
                     break;
                 }
                 int payloadLength = BitConverter.ToInt32(pending.GetRange(Marker.Length + 1, 4).ToArray(), 0);
+                if (payloadLength < 0 || payloadLength > MaxPayloadLength)
+                {
+                    // not a frame's header: look for the next marker
+                    pending.RemoveAt(0);
+                    continue;
+                }
                 if (pending.Count < HeaderLength + payloadLength)
                 {
                     break;

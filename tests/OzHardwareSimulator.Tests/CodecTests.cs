@@ -113,6 +113,21 @@ namespace OzHardwareSimulator.Tests
         }
 
         [Fact]
+        public void AHeaderWithANegativeOrHugeLengthIsSkipped()
+        {
+            foreach (int length in new[] { -5, int.MaxValue })
+            {
+                byte[] corrupted = new byte[] { 0x4E, 0x41, 0x49, 0x4F, 8 }.Concat(BitConverter.GetBytes(length)).ToArray();
+                byte[] buffer = corrupted.Concat(new LogPacket { Message = "after" }.Encode()).ToArray();
+                Codec codec = new Codec();
+
+                Assert.True(codec.Decode(buffer, buffer.Length));
+
+                Assert.Equal("after", Assert.IsType<LogPacket>(Assert.Single(codec.CurrentBasePacketList)).Message);
+            }
+        }
+
+        [Fact]
         public void AReadOfNoBytesDecodesNothing()
         {
             Codec codec = new Codec();

@@ -1,4 +1,6 @@
 using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -79,6 +81,106 @@ namespace OzHardwareSimulator.Tests
             }
         }
 
+        private static int ReadEnd(TcpClient peer)
+        {
+            peer.GetStream().ReadTimeout = Timeout;
+            try
+            {
+                return peer.GetStream().Read(new byte[1024], 0, 1024);
+            }
+            catch (IOException e)
+            {
+                // a reset also ends the connection
+                Assert.Equal(SocketError.ConnectionReset, Assert.IsType<SocketException>(e.InnerException).SocketErrorCode);
+                return 0;
+            }
+        }
+
+        [Fact]
+        public void TheIAServerClosesTheIAConnectionWhenTheIALeavesOrTheServerStops()
+        {
+            int port = FreePort();
+            SynchronousSocketListener server = new SynchronousSocketListener();
+            server.AName = "Motors";
+            ManualResetEventSlim listening = new ManualResetEventSlim();
+            ManualResetEventSlim iaConnected = new ManualResetEventSlim();
+            ManualResetEventSlim iaDisconnected = new ManualResetEventSlim();
+            server.ServerConnectionEvent += (sender, e) => { if (e.ConnectionStatus == ConnectionStatusEnum.Connected) listening.Set(); };
+            server.ClientConnectionEvent += (sender, e) =>
+            {
+                if (e.ConnectionStatus == ConnectionStatusEnum.Connected) iaConnected.Set();
+                if (e.ConnectionStatus == ConnectionStatusEnum.Disconnected) iaDisconnected.Set();
+            };
+
+            server.Start(port);
+            bool stopped = false;
+            try
+            {
+                Assert.True(listening.Wait(Timeout));
+                using (TcpClient ia = new TcpClient())
+                {
+                    ia.Connect(IPAddress.Loopback, port);
+                    Assert.True(iaConnected.Wait(Timeout));
+
+                    ia.Client.Shutdown(SocketShutdown.Send);
+                    Assert.Equal(0, ReadEnd(ia));
+
+                    server.SendMessage(new LogPacket { Message = "to nobody" });
+                    Assert.True(iaDisconnected.Wait(Timeout));
+                    Assert.Equal(ConnectionStatusEnum.Disconnected, server.ClientConnectionStatus);
+                }
+
+                iaConnected.Reset();
+                using (TcpClient ia = new TcpClient())
+                {
+                    ia.Connect(IPAddress.Loopback, port);
+                    Assert.True(iaConnected.Wait(Timeout));
+
+                    server.Stop(port);
+                    stopped = true;
+                    Assert.Equal(0, ReadEnd(ia));
+                }
+            }
+            finally
+            {
+                if (!stopped)
+                {
+                    server.Stop(port);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheSecondIAServerReceivesAFrameLongerThanOneRead()
+        {
+            int port = FreePort();
+            AsynchronousSocketListener server = new AsynchronousSocketListener();
+            ManualResetEventSlim listening = new ManualResetEventSlim();
+            BlockingCollection<BasePacket> received = new BlockingCollection<BasePacket>();
+            server.ServerConnectionEvent += (sender, e) => { if (e.ConnectionStatus == ConnectionStatusEnum.Connected) listening.Set(); };
+            server.MessageReceivedEvent += (sender, e) => received.Add(e.Packet);
+
+            server.Start(port);
+            try
+            {
+                Assert.True(listening.Wait(Timeout));
+                // the server listens on this host's own address
+                using (TcpClient ia = new TcpClient(Dns.GetHostName(), port))
+                {
+                    byte[] frame = new LidarPacket { Distance = Enumerable.Repeat(1.5, 20000).ToArray() }.Encode();
+                    ia.GetStream().Write(frame, 0, frame.Length);
+
+                    BasePacket packet;
+                    Assert.True(received.TryTake(out packet, Timeout));
+                    Assert.Equal(20000, Assert.IsType<LidarPacket>(packet).Distance.Length);
+                }
+            }
+            finally
+            {
+                server.Stop(port);
+            }
+        }
+
         [Fact]
         public void TheHardwareClientConnectsAndPassesPacketsBothWays()
         {
@@ -112,6 +214,53 @@ namespace OzHardwareSimulator.Tests
             finally
             {
                 client.Stop();
+                hardware.Stop();
+            }
+        }
+
+        [Fact]
+        public void TheHardwareClientEndsDisconnectedWhenStoppedOrWhenTheHardwareLeaves()
+        {
+            TcpListener hardware = new TcpListener(IPAddress.Loopback, 0);
+            hardware.Start();
+            AsynchronousClient client = new AsynchronousClient();
+            ManualResetEventSlim connected = new ManualResetEventSlim();
+            ManualResetEventSlim disconnected = new ManualResetEventSlim();
+            ConcurrentQueue<ConnectionStatusEnum> statuses = new ConcurrentQueue<ConnectionStatusEnum>();
+            client.ClientConnectionEvent += (sender, e) =>
+            {
+                statuses.Enqueue(e.ConnectionStatus);
+                if (e.ConnectionStatus == ConnectionStatusEnum.Connected) connected.Set();
+                if (e.ConnectionStatus == ConnectionStatusEnum.Disconnected) disconnected.Set();
+            };
+            try
+            {
+                for (int hardwareLeaves = 0; hardwareLeaves < 2; hardwareLeaves++)
+                {
+                    connected.Reset();
+                    disconnected.Reset();
+                    client.Start("127.0.0.1", ((IPEndPoint)hardware.LocalEndpoint).Port);
+                    using (TcpClient device = hardware.AcceptTcpClient())
+                    {
+                        Assert.True(connected.Wait(Timeout));
+                        if (hardwareLeaves == 1)
+                        {
+                            device.Close();
+                        }
+                        else
+                        {
+                            client.Stop();
+                        }
+                        Assert.True(disconnected.Wait(Timeout));
+                        Thread.Sleep(300);
+                    }
+
+                    Assert.Equal(ConnectionStatusEnum.Disconnected, client.ClientConnectionStatus);
+                    Assert.DoesNotContain(ConnectionStatusEnum.Error, statuses);
+                }
+            }
+            finally
+            {
                 hardware.Stop();
             }
         }

@@ -14,7 +14,7 @@ namespace OzHardwareSimulator.Network
     {
         private ManualResetEvent connectDone;
         private static ManualResetEvent sendDone = new ManualResetEvent(false);
-        private static ManualResetEvent receiveDone = new ManualResetEvent(false);
+        private ManualResetEvent receiveDone;
         private static String response = String.Empty;
 
         public class ClientConnectionEventHandlerArgs : EventArgs
@@ -85,7 +85,10 @@ namespace OzHardwareSimulator.Network
 
         public void SendMessage(BasePacket packet)
         {
-            SendQueue.Enqueue(packet);
+            lock (SendThreadLocker)
+            {
+                SendQueue.Enqueue(packet);
+            }
         }
 
         private void ReceiveThreadRun()
@@ -99,7 +102,12 @@ namespace OzHardwareSimulator.Network
                 {
                     try
                     {
-                        OnMessageReceivedEvent(new MessageReceivedEventHandlerArgs(ReceiveQueue.Dequeue()));
+                        BasePacket packet;
+                        lock (ReceiveThreadLocker)
+                        {
+                            packet = ReceiveQueue.Dequeue();
+                        }
+                        OnMessageReceivedEvent(new MessageReceivedEventHandlerArgs(packet));
                     }
                     catch (Exception)
                     {
@@ -121,7 +129,12 @@ namespace OzHardwareSimulator.Network
                 {
                     try
                     {
-                        Send(ClientHandler, SendQueue.Dequeue());
+                        BasePacket packet;
+                        lock (SendThreadLocker)
+                        {
+                            packet = SendQueue.Dequeue();
+                        }
+                        Send(ClientHandler, packet);
                     }
                     catch (Exception)
                     {
@@ -141,8 +154,14 @@ namespace OzHardwareSimulator.Network
 
                 SendThread.Abort();
                 ReceiveThread.Abort();
-                SendQueue.Clear();
-                ReceiveQueue.Clear();
+                lock (SendThreadLocker)
+                {
+                    SendQueue.Clear();
+                }
+                lock (ReceiveThreadLocker)
+                {
+                    ReceiveQueue.Clear();
+                }
             }
         }
 
@@ -154,6 +173,7 @@ namespace OzHardwareSimulator.Network
 
                 ClientHandler.Shutdown(SocketShutdown.Both);
                 ClientHandler.Close();
+                receiveDone.Set();
 
                 OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
             }
@@ -167,8 +187,14 @@ namespace OzHardwareSimulator.Network
         {
             lock (SocketActionThreadLocker)
             {
-                SendQueue.Clear();
-                ReceiveQueue.Clear();
+                lock (SendThreadLocker)
+                {
+                    SendQueue.Clear();
+                }
+                lock (ReceiveThreadLocker)
+                {
+                    ReceiveQueue.Clear();
+                }
 
                 SocketActionThread = new Thread(new ThreadStart(() => { StartClient(host, port); }));
                 SocketActionThread.Start();
@@ -195,8 +221,13 @@ namespace OzHardwareSimulator.Network
                 ClientHandler.Blocking = false;
 
                 connectDone = new ManualResetEvent(false);
+                receiveDone = new ManualResetEvent(false);
                 ClientHandler.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), ClientHandler);
                 connectDone.WaitOne();
+                if (!ClientHandler.Connected)
+                {
+                    return;
+                }
 
                 Receive(ClientHandler);
                 receiveDone.WaitOne();
@@ -219,7 +250,9 @@ namespace OzHardwareSimulator.Network
             }
             catch (Exception e)
             {
+                ((Socket)ar.AsyncState).Close();
                 OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, e.Message));
+                connectDone.Set();
             }
         }
 
@@ -253,9 +286,12 @@ namespace OzHardwareSimulator.Network
                     var isDecoded = Codec.Decode(state.buffer, bytesRead);
                     if (isDecoded)
                     {
-                        foreach (var packet in Codec.CurrentBasePacketList)
+                        lock (ReceiveThreadLocker)
                         {
-                            ReceiveQueue.Enqueue(packet);
+                            foreach (var packet in Codec.CurrentBasePacketList)
+                            {
+                                ReceiveQueue.Enqueue(packet);
+                            }
                         }
                         Codec.CurrentBasePacketList.Clear();
                     }
@@ -270,16 +306,16 @@ namespace OzHardwareSimulator.Network
                     var isDecoded = Codec.Decode(state.buffer, bytesRead);
                     if (isDecoded)
                     {
-                        foreach (var packet in Codec.CurrentBasePacketList)
+                        lock (ReceiveThreadLocker)
                         {
-                            ReceiveQueue.Enqueue(packet);
+                            foreach (var packet in Codec.CurrentBasePacketList)
+                            {
+                                ReceiveQueue.Enqueue(packet);
+                            }
                         }
                         Codec.CurrentBasePacketList.Clear();
                     }
                     state.usedBytes = 0;
-
-                    client.BeginReceive(state.buffer, 0, 65536, SocketFlags.None,
-                         new AsyncCallback(ReceiveCallback), state);
 
                     OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnecting, null, null));
                     Stop();
@@ -287,7 +323,9 @@ namespace OzHardwareSimulator.Network
             }
             catch (Exception e)
             {
-                OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, e.Message));
+                // Stop closing the socket ends the pending receive
+                if (ClientConnectionStatus != ConnectionStatusEnum.Disconnecting && ClientConnectionStatus != ConnectionStatusEnum.Disconnected)
+                    OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, e.Message));
             }
         }
 

@@ -133,7 +133,10 @@ namespace OzHardwareSimulator.Network
 
         public void SendMessage(BasePacket packet)
         {
-            SendQueue.Enqueue(packet);
+            lock (SendThreadLocker)
+            {
+                SendQueue.Enqueue(packet);
+            }
         }
 
         private void ReceiveThreadRun()
@@ -144,7 +147,12 @@ namespace OzHardwareSimulator.Network
                 {
                     try
                     {
-                        OnMessageReceivedEvent(new MessageReceivedEventHandlerArgs(ReceiveQueue.Dequeue()));
+                        BasePacket packet;
+                        lock (ReceiveThreadLocker)
+                        {
+                            packet = ReceiveQueue.Dequeue();
+                        }
+                        OnMessageReceivedEvent(new MessageReceivedEventHandlerArgs(packet));
                     }
                     catch (Exception){}
                     Thread.Sleep(1);
@@ -163,7 +171,12 @@ namespace OzHardwareSimulator.Network
 
                     try
                     {
-                        Send(LastClientHandler, SendQueue.Dequeue());
+                        BasePacket packet;
+                        lock (SendThreadLocker)
+                        {
+                            packet = SendQueue.Dequeue();
+                        }
+                        Send(LastClientHandler, packet);
                     }
                     catch (Exception){}
                     Thread.Sleep(1);
@@ -181,8 +194,14 @@ namespace OzHardwareSimulator.Network
                 SocketActionThread.Start();
                 SendThread.Abort();
                 ReceiveThread.Abort();
-                SendQueue.Clear();
-                ReceiveQueue.Clear();
+                lock (SendThreadLocker)
+                {
+                    SendQueue.Clear();
+                }
+                lock (ReceiveThreadLocker)
+                {
+                    ReceiveQueue.Clear();
+                }
             }
         }
 
@@ -198,6 +217,10 @@ namespace OzHardwareSimulator.Network
 
 
                 Listener.Close();
+                if (LastClientHandler != null)
+                {
+                    LastClientHandler.Close();
+                }
 
                 OnServerConnectionEvent(
           new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null));
@@ -217,8 +240,14 @@ namespace OzHardwareSimulator.Network
 
             lock (SocketActionThreadLocker)
             {
-                SendQueue.Clear();
-                ReceiveQueue.Clear();
+                lock (SendThreadLocker)
+                {
+                    SendQueue.Clear();
+                }
+                lock (ReceiveThreadLocker)
+                {
+                    ReceiveQueue.Clear();
+                }
                 SocketActionThread = new Thread(() => StartListening());
                 SocketActionThread.Start();
 
@@ -284,8 +313,14 @@ namespace OzHardwareSimulator.Network
                     OnServerConnectionEvent(
                             new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Error, ex.Message));
 
-                    SendQueue.Clear();
-                    ReceiveQueue.Clear();
+                    lock (SendThreadLocker)
+                    {
+                        SendQueue.Clear();
+                    }
+                    lock (ReceiveThreadLocker)
+                    {
+                        ReceiveQueue.Clear();
+                    }
                 }
             }
         }
@@ -301,8 +336,14 @@ namespace OzHardwareSimulator.Network
                 Socket listener = (Socket)ar.AsyncState;
                 Socket handler = listener.EndAccept(ar);
 
-                SendQueue.Clear();
-                ReceiveQueue.Clear();
+                lock (SendThreadLocker)
+                {
+                    SendQueue.Clear();
+                }
+                lock (ReceiveThreadLocker)
+                {
+                    ReceiveQueue.Clear();
+                }
 
                 OnClientConnectionEvent(
                     new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Connected, handler.RemoteEndPoint.ToString(), null));
@@ -320,8 +361,14 @@ namespace OzHardwareSimulator.Network
                 {
                     OnClientConnectionEvent(
                             new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, null));
-                    SendQueue.Clear();
-                    ReceiveQueue.Clear();
+                    lock (SendThreadLocker)
+                    {
+                        SendQueue.Clear();
+                    }
+                    lock (ReceiveThreadLocker)
+                    {
+                        ReceiveQueue.Clear();
+                    }
                 }
             }
         }
@@ -337,7 +384,7 @@ namespace OzHardwareSimulator.Network
 
 				if (handler != null)
 				{
-					if (!handler.Poll(1, SelectMode.SelectRead) && handler.Connected && handler.Available == 0)
+					if (handler.Connected)
 					{
 					    int bytesRead = handler.EndReceive(ar);
 
@@ -349,9 +396,12 @@ namespace OzHardwareSimulator.Network
 					        // Full packet have arrived
 					        if (isPacketCompleted)
 					        {
-					            foreach (var packet in Codec.CurrentBasePacketList)
+					            lock (ReceiveThreadLocker)
 					            {
-					                ReceiveQueue.Enqueue(packet);
+					                foreach (var packet in Codec.CurrentBasePacketList)
+					                {
+					                    ReceiveQueue.Enqueue(packet);
+					                }
 					            }
 
 					            Codec.CurrentBasePacketList.Clear();
@@ -365,8 +415,15 @@ namespace OzHardwareSimulator.Network
 					    }
 					    else
 					    {
-					        SendQueue.Clear();
-					        ReceiveQueue.Clear();
+					        lock (SendThreadLocker)
+					        {
+					            SendQueue.Clear();
+					        }
+					        lock (ReceiveThreadLocker)
+					        {
+					            ReceiveQueue.Clear();
+					        }
+					        handler.Close();
 
 					        OnClientConnectionEvent(
 					            new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, null));
@@ -375,6 +432,7 @@ namespace OzHardwareSimulator.Network
 					}
 					else
 					{
+					    handler.Close();
 					    if (handler.Connected)
 					    {
                             OnClientConnectionEvent(
@@ -395,7 +453,10 @@ namespace OzHardwareSimulator.Network
             }
             catch (Exception ex)
             {
-                // Receiving is continuously in progress, so errors here are ignored
+                // The connection is lost, for example reset by the client
+                if (ServerConnectionStatus != ConnectionStatusEnum.Disconnected && ServerConnectionStatus != ConnectionStatusEnum.Error)
+                    OnClientConnectionEvent(
+                            new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, ex.Message));
             }
         }
 

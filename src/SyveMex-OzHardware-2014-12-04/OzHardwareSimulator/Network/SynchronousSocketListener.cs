@@ -408,13 +408,16 @@ namespace OzHardwareSimulator.Network
             {
                 packet.Time = DateTime.UtcNow;
 
-                if (this.SendQueue.Count < OzHardwareSimulator.Common.Common.MAX_QUEUE_CAPACITY)
+                lock (this.SendThreadLocker)
                 {
-                    this.SendQueue.Enqueue(packet);
-                }
-                else
-                {
-                    Console.WriteLine("Send queue max capacity reached, reject packet.");
+                    if (this.SendQueue.Count < OzHardwareSimulator.Common.Common.MAX_QUEUE_CAPACITY)
+                    {
+                        this.SendQueue.Enqueue(packet);
+                    }
+                    else
+                    {
+                        Console.WriteLine("Send queue max capacity reached, reject packet.");
+                    }
                 }
             }
         }
@@ -430,7 +433,12 @@ namespace OzHardwareSimulator.Network
                 {
                     try
                     {
-                        OnMessageReceivedEvent(new MessageReceivedEventHandlerArgs(this.ReceiveQueue.Dequeue()));
+                        BasePacket packet;
+                        lock (this.ReceiveThreadLocker)
+                        {
+                            packet = this.ReceiveQueue.Dequeue();
+                        }
+                        OnMessageReceivedEvent(new MessageReceivedEventHandlerArgs(packet));
                     }
                     catch (Exception e)
                     {
@@ -454,7 +462,11 @@ namespace OzHardwareSimulator.Network
                 {
                     try
                     {
-                        BasePacket packet = this.SendQueue.Dequeue();
+                        BasePacket packet;
+                        lock (this.SendThreadLocker)
+                        {
+                            packet = this.SendQueue.Dequeue();
+                        }
 
                         Send(this.LastClientHandler, packet);
                     }
@@ -481,8 +493,14 @@ namespace OzHardwareSimulator.Network
                 this.SendThread.Abort();
                 this.ReceiveThread.Abort();
 
-                this.SendQueue.Clear();
-                this.ReceiveQueue.Clear();
+                lock (this.SendThreadLocker)
+                {
+                    this.SendQueue.Clear();
+                }
+                lock (this.ReceiveThreadLocker)
+                {
+                    this.ReceiveQueue.Clear();
+                }
             }
         }
 
@@ -505,6 +523,12 @@ namespace OzHardwareSimulator.Network
                 {
                     this.TcpListener.Stop();
                 }
+
+                foreach (TcpClient client in this.LastTcpClients)
+                {
+                    client.Close();
+                }
+                this.LastTcpClients.Clear();
 
                 OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null));
                 OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
@@ -549,9 +573,15 @@ namespace OzHardwareSimulator.Network
 
             lock (this.SocketActionThreadLocker)
             {
-                this.SendQueue.Clear();
+                lock (this.SendThreadLocker)
+                {
+                    this.SendQueue.Clear();
+                }
 
-                this.ReceiveQueue.Clear();
+                lock (this.ReceiveThreadLocker)
+                {
+                    this.ReceiveQueue.Clear();
+                }
 
                 this.SocketActionThread = new Thread(() => this.StartListening());
                 this.SocketActionThread.Start();
@@ -593,6 +623,7 @@ namespace OzHardwareSimulator.Network
 
                     TcpClient client = this.TcpListener.AcceptTcpClient();
                     this.LastTcpClient = client;
+                    this.LastTcpClients.Add(client);
 
                     Console.WriteLine("StartListening : ");
 
@@ -634,6 +665,11 @@ namespace OzHardwareSimulator.Network
                 if (this.Listener != null)
                 {
                     this.Listener.Close();
+                }
+
+                if (this.TcpListener != null)
+                {
+                    this.TcpListener.Stop();
                 }
 
                 if (this.ServerConnectionStatus != ConnectionStatusEnum.Disconnected
@@ -701,6 +737,7 @@ namespace OzHardwareSimulator.Network
             try
             {
                 byte[] buffer = new byte[1024];
+                NaioProtocolCodec codec = new NaioProtocolCodec();
                 this.Clients++;
 
                 NetworkStream netStream = tcpClient.GetStream();
@@ -733,17 +770,26 @@ namespace OzHardwareSimulator.Network
                     {
                         this.LastTcpClient = tcpClient;
 
-                        bool decodedFlag = this.Codec.Decode(buffer, length);
+                        bool decodedFlag = codec.Decode(buffer, length);
 
                         if (decodedFlag)
                         {
-                            foreach (var item in Codec.CurrentBasePacketList)
+                            lock (this.ReceiveThreadLocker)
                             {
-                                ReceiveQueue.Enqueue(item);
+                                foreach (var item in codec.CurrentBasePacketList)
+                                {
+                                    ReceiveQueue.Enqueue(item);
+                                }
                             }
 
-                            Codec.CurrentBasePacketList.Clear();
+                            codec.CurrentBasePacketList.Clear();
                         }
+                    }
+                    else
+                    {
+                        // the client has closed the connection
+                        tcpClient.Close();
+                        return;
                     }
 
                     Thread.Sleep(1);
@@ -821,18 +867,25 @@ namespace OzHardwareSimulator.Network
 
                 Console.WriteLine("Send : " + e.Message);
 
-                Console.WriteLine("this.LastTcpClient.Available : " + this.LastTcpClient.Available);
-                Console.WriteLine("this.LastTcpClient.Connected : " + this.LastTcpClient.Connected);
-
-                Console.WriteLine("this.LastTcpClient.ToString() : " + this.LastTcpClient.ToString());
-
-                if (this.LastTcpClient.GetStream() == null)
+                // a closed client throws on these
+                try
                 {
-                    Console.WriteLine("this.LastTcpClient.GetStream() is null");
+                    Console.WriteLine("this.LastTcpClient.Available : " + this.LastTcpClient.Available);
+                    Console.WriteLine("this.LastTcpClient.Connected : " + this.LastTcpClient.Connected);
+
+                    Console.WriteLine("this.LastTcpClient.ToString() : " + this.LastTcpClient.ToString());
+
+                    if (this.LastTcpClient.GetStream() == null)
+                    {
+                        Console.WriteLine("this.LastTcpClient.GetStream() is null");
+                    }
+                    else
+                    {
+                        Console.WriteLine("this.LastTcpClient.GetStream() is not null");
+                    }
                 }
-                else
+                catch (Exception)
                 {
-                    Console.WriteLine("this.LastTcpClient.GetStream() is not null");
                 }
 
                 try
@@ -847,26 +900,30 @@ namespace OzHardwareSimulator.Network
                 }
                 catch (Exception e2)
                 {
-                    Console.WriteLine("Send 2 : " + e.Message);
+                    Console.WriteLine("Send 2 : " + e2.Message);
 
-                    Console.WriteLine("this.LastTcpClient.Available : " + this.LastTcpClient.Available);
-                    Console.WriteLine("this.LastTcpClient.Connected : " + this.LastTcpClient.Connected);
-
-                    Console.WriteLine("this.LastTcpClient.ToString() : " + this.LastTcpClient.ToString());
-
-                    if (this.LastTcpClient.GetStream() == null)
+                    try
                     {
-                        Console.WriteLine("this.LastTcpClient.GetStream() is null");
+                        Console.WriteLine("this.LastTcpClient.Available : " + this.LastTcpClient.Available);
+                        Console.WriteLine("this.LastTcpClient.Connected : " + this.LastTcpClient.Connected);
+
+                        Console.WriteLine("this.LastTcpClient.ToString() : " + this.LastTcpClient.ToString());
+
+                        if (this.LastTcpClient.GetStream() == null)
+                        {
+                            Console.WriteLine("this.LastTcpClient.GetStream() is null");
+                        }
+                        else
+                        {
+                            Console.WriteLine("this.LastTcpClient.GetStream() is not null");
+                        }
                     }
-                    else
+                    catch (Exception)
                     {
-                        Console.WriteLine("this.LastTcpClient.GetStream() is not null");
                     }
 
+                    OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
                 }
-
-
-                OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
             }
         }
     }
