@@ -112,6 +112,13 @@ namespace OzHardwareSimulator.Tests
             Assert.Equal(700, outside.Y, 0.5);
 
             Assert.InRange(DistanceInCm(middle, Geo.GetLatLonFromPixel(300, 300)), 0, 1);
+
+            // 2 pixels a centimetre across a field wider than high, and back
+            Geo.InitializeContext(1200, 600, 600, 600, Lat, Lon, 100);
+            pixel = Geo.GetPixelFromLatLon(middle.Lat, middle.Lon);
+            Assert.Equal(600, pixel.X, 0.5);
+            Assert.Equal(300, pixel.Y, 0.5);
+            Assert.InRange(DistanceInCm(middle, Geo.GetLatLonFromPixel(pixel.X, pixel.Y)), 0, 1);
         }
 
         [Fact]

@@ -87,13 +87,13 @@ namespace OzHardwareSimulator.Common
             double pixelByCmForX = GRID_X_PIXEL_SIZE / MaxXInCm;
             double pixelByCmForY = GRID_Y_PIXEL_SIZE / MaxYInCm;
 
-            LatLonPosition point1LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 90, (0.00001 * pixelByCmForX));
-            LatLonPosition point2LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 0, (0.00001 * pixelByCmForY));
+            LatLonPosition point1LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 90, (0.00001 / pixelByCmForX));
+            LatLonPosition point2LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 0, (0.00001 / pixelByCmForY));
 
             double oneMeterLonInPixel = point1LatLon.Lon - OriginLon;
             double oneMeterLatInPixel = point2LatLon.Lat - OriginLat;
 
-            pos = new LatLonPosition(OriginLat + ((GRID_X_PIXEL_SIZE - y) * oneMeterLatInPixel),
+            pos = new LatLonPosition(OriginLat + ((GRID_Y_PIXEL_SIZE - y) * oneMeterLatInPixel),
                 OriginLon + (x * oneMeterLonInPixel));
 
             return pos;
@@ -184,8 +184,8 @@ namespace OzHardwareSimulator.Common
             // long2 -> readian
             // dst -> the same unit passed in through radius
             double dst;
-            dst = radius * (Math.Acos(Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) *
-            Math.Cos(lat2) * Math.Cos(long2 - long1)));
+            dst = radius * (Math.Acos(Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) *
+            Math.Cos(lat2) * Math.Cos(long2 - long1))));
             return dst;
         }
 

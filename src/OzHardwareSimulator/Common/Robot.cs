@@ -123,7 +123,8 @@ namespace OzHardwareSimulator.Common
                 robotLengthCenterReversePosition.Lat, robotLengthCenterReversePosition.Lon,
                 rightBearing, ((widthHalfRobot / 100) / (double)1000));
 
-            if (RobotCenterPosition != null)
+            // no time elapsed: the speeds stay as they were
+            if (RobotCenterPosition != null && ts != Ts)
             {
                 double currentTs = ((ts.Ticks - Ts.Ticks) / 10000.0) / 1000;  //milliseconds /1000
 

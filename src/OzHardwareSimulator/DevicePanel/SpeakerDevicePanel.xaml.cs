@@ -11,7 +11,7 @@ namespace OzHardwareSimulator.DevicePanel
     /// </summary>
     public partial class SpeakerDevicePanel : BaseDevicePanel 
     {
-        bool newBeep = false;
+        int lastBeep = 0;
 
         public SpeakerDevicePanel()
         {
@@ -28,20 +28,24 @@ namespace OzHardwareSimulator.DevicePanel
 
         public void DoBeep(SpeakerPacket speakerPacket)
         {
-            newBeep = true;
-            Action asyncPlayBeep = () => playBeep(speakerPacket.Frequency, speakerPacket.Duration);
+            int beep = Interlocked.Increment(ref lastBeep);
+            Action asyncPlayBeep = () => playBeep(speakerPacket.Frequency, speakerPacket.Duration, beep);
 
             asyncPlayBeep.BeginInvoke(null, null);
         }
 
-        private void playBeep(int frequency, int duration)
+        private void playBeep(int frequency, int duration, int beep)
         {
-            newBeep = false;
             long ticks = DateTime.UtcNow.Ticks;
             long fixedDuration = duration * 10000;
             long diffTicks = DateTime.UtcNow.Ticks;
             while (diffTicks - ticks < fixedDuration)
             {
+                // a newer beep takes the panel over
+                if (beep != lastBeep)
+                {
+                    return;
+                }
                 this.SpeakerBorder.Dispatcher.BeginInvoke(
                     new ThreadStart(() =>
                     {
@@ -49,10 +53,6 @@ namespace OzHardwareSimulator.DevicePanel
                     })
                     );
                 
-                if (newBeep)
-                {
-                    break;
-                }
                 Thread.Sleep(100);
 
                 diffTicks = DateTime.UtcNow.Ticks;

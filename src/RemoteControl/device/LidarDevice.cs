@@ -29,12 +29,18 @@ namespace OzHardwareSimulator.device
             {
                 var distance = 0.0d;
                 var bearing = 0.0d;
-                for (var i = 0; i < Points.Count; i++)
+                // a closed polygon repeats its first point last: count it once
+                var count = Points.Count;
+                if (count > 1 && Points[count - 1].Lat == Points[0].Lat && Points[count - 1].Lon == Points[0].Lon)
+                {
+                    count--;
+                }
+                for (var i = 0; i < count; i++)
                 {
                     distance += Points[i].Lat;
                     bearing += Points[i].Lon;
                 }
-                Center = new LatLonPosition(distance/Points.Count,bearing/Points.Count);
+                Center = new LatLonPosition(distance/count,bearing/count);
                 SizeKm = Geo.getDistance2D_KM(Points[0].Lat, Points[0].Lon, Points[1].Lat, Points[1].Lon);
 
             }
@@ -137,6 +143,11 @@ namespace OzHardwareSimulator.device
         {
             long minDistanceInCm = 400;//distance en cm
             LatLonPosition end = Geo.GetPointFromPointBearingAndDistance(lat, lon, bearing, 0.004);
+            var fromNb = Geo.AddDegreeOnBearing(bearing,-5);
+            var toNb = Geo.AddDegreeOnBearing(bearing,5);
+            // the box holds the whole cone that the bearing check below lets through, not the ray alone
+            LatLonPosition fromEnd = Geo.GetPointFromPointBearingAndDistance(lat, lon, fromNb, 0.004);
+            LatLonPosition toEnd = Geo.GetPointFromPointBearingAndDistance(lat, lon, toNb, 0.004);
 
             double minLat = 1000;
             double maxLat = -1000;
@@ -151,9 +162,14 @@ namespace OzHardwareSimulator.device
             if (lon > maxLon) maxLon = lon;
             if (end.Lon < minLon) minLon = end.Lon;
             if (end.Lon > maxLon) maxLon = end.Lon;
-
-            var fromNb = Geo.AddDegreeOnBearing(bearing,-5);
-            var toNb = Geo.AddDegreeOnBearing(bearing,5);
+            if (fromEnd.Lat < minLat) minLat = fromEnd.Lat;
+            if (fromEnd.Lat > maxLat) maxLat = fromEnd.Lat;
+            if (fromEnd.Lon < minLon) minLon = fromEnd.Lon;
+            if (fromEnd.Lon > maxLon) maxLon = fromEnd.Lon;
+            if (toEnd.Lat < minLat) minLat = toEnd.Lat;
+            if (toEnd.Lat > maxLat) maxLat = toEnd.Lat;
+            if (toEnd.Lon < minLon) minLon = toEnd.Lon;
+            if (toEnd.Lon > maxLon) maxLon = toEnd.Lon;
 
             Parallel.For(0, Obstacles.Count,
                 i =>
@@ -220,7 +236,6 @@ namespace OzHardwareSimulator.device
             long lBearing = (long)bearing - 135;
             for (var i = 0; i < 271; i++)
             {
-                lBearing++;
                 if (lBearing < 0)
                 {
                     lBearing = lBearing + 360;
@@ -240,6 +255,7 @@ namespace OzHardwareSimulator.device
 	                lidarPacket.Albedo[i] = (byte)100;
 	                lidarPacket.Distance[i] = 0;
 			    }
+                lBearing++;
             }
 
             return lidarPacket;

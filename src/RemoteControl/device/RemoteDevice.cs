@@ -120,9 +120,9 @@ namespace OzHardwareSimulator.device
                     System.Threading.Thread.Sleep(50);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                var messageBoxResult = System.Windows.MessageBox.Show("Remote not found", "e.Message",
+                var messageBoxResult = System.Windows.MessageBox.Show("Remote not found", e.Message,
                     System.Windows.MessageBoxButton.OKCancel, System.Windows.MessageBoxImage.Question);
                 if (messageBoxResult == System.Windows.MessageBoxResult.OK)
                 {

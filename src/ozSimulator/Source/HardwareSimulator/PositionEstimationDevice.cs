@@ -61,6 +61,11 @@ namespace OzHardwareSimulator.device
 
         public void ResetLastPositionEstimationPacket(double lat, double lon, double northBearingDegree)
         {
+            if (LastPositionEstimationPacket == null)
+            {
+                LastPositionEstimationPacket = new PositionEstimationPacket();
+            }
+
             LastPositionEstimationPacket.Matrix00 = 0;
             LastPositionEstimationPacket.Matrix01 = 0;
             LastPositionEstimationPacket.Matrix02 = 0;

@@ -233,8 +233,8 @@ namespace OzHardwareSimulator.DevicePanel
                     ellipseFL.Width = DOT_SIZE;
                     ellipseFL.Fill = brush;
                     MainCanvas.Children.Add(ellipseFL);
-                    Canvas.SetLeft(ellipseFL, pixelFrontLeft.X - (DOT_SIZE / 4));
-                    Canvas.SetTop(ellipseFL, pixelFrontLeft.Y - (DOT_SIZE / 4));
+                    Canvas.SetLeft(ellipseFL, pixelFrontLeft.X - (DOT_SIZE / 2.0));
+                    Canvas.SetTop(ellipseFL, pixelFrontLeft.Y - (DOT_SIZE / 2.0));
                     pathList.Add(ellipseFL);
 
                     Ellipse ellipseFR = new Ellipse();
@@ -242,8 +242,8 @@ namespace OzHardwareSimulator.DevicePanel
                     ellipseFR.Width = DOT_SIZE;
                     ellipseFR.Fill = brush;
                     MainCanvas.Children.Add(ellipseFR);
-                    Canvas.SetLeft(ellipseFR, pixelFrontRight.X - (DOT_SIZE / 4));
-                    Canvas.SetTop(ellipseFR, pixelFrontRight.Y - (DOT_SIZE / 4));
+                    Canvas.SetLeft(ellipseFR, pixelFrontRight.X - (DOT_SIZE / 2.0));
+                    Canvas.SetTop(ellipseFR, pixelFrontRight.Y - (DOT_SIZE / 2.0));
                     pathList.Add(ellipseFR);
 
                     Ellipse ellipseRL = new Ellipse();
@@ -251,8 +251,8 @@ namespace OzHardwareSimulator.DevicePanel
                     ellipseRL.Width = DOT_SIZE;
                     ellipseRL.Fill = brush;
                     MainCanvas.Children.Add(ellipseRL);
-                    Canvas.SetLeft(ellipseRL, pixelRearLeft.X - (DOT_SIZE / 4));
-                    Canvas.SetTop(ellipseRL, pixelRearLeft.Y - (DOT_SIZE / 4));
+                    Canvas.SetLeft(ellipseRL, pixelRearLeft.X - (DOT_SIZE / 2.0));
+                    Canvas.SetTop(ellipseRL, pixelRearLeft.Y - (DOT_SIZE / 2.0));
                     pathList.Add(ellipseRL);
 
                     Ellipse ellipseRR = new Ellipse();
@@ -260,8 +260,8 @@ namespace OzHardwareSimulator.DevicePanel
                     ellipseRR.Width = DOT_SIZE;
                     ellipseRR.Fill = brush;
                     MainCanvas.Children.Add(ellipseRR);
-                    Canvas.SetLeft(ellipseRR, pixelRearRight.X - (DOT_SIZE / 4));
-                    Canvas.SetTop(ellipseRR, pixelRearRight.Y - (DOT_SIZE / 4));
+                    Canvas.SetLeft(ellipseRR, pixelRearRight.X - (DOT_SIZE / 2.0));
+                    Canvas.SetTop(ellipseRR, pixelRearRight.Y - (DOT_SIZE / 2.0));
                     pathList.Add(ellipseRR);
                 }
             }
@@ -321,16 +321,23 @@ namespace OzHardwareSimulator.DevicePanel
             {
                 MainCanvas.Children.Remove(line);
             }
+            ObstacleLineList.Clear();
         }
 
         private void ClearTraceButton_Click(object sender, RoutedEventArgs e)
         {
             MainMap.Markers.Clear();
             LocalMap.Markers.Clear();
+            // the robot and the zone stay on the maps
+            MainMap.Markers.Add(RobotMarkerMain);
+            MainMap.Markers.Add(ZoneMarkerMain);
+            LocalMap.Markers.Add(RobotMarkerLocal);
+            LocalMap.Markers.Add(ZoneMarkerLocal);
             foreach (Ellipse el in pathList)
             {
                 MainCanvas.Children.Remove(el);
             }
+            pathList.Clear();
 
         }
 
@@ -415,7 +422,6 @@ namespace OzHardwareSimulator.DevicePanel
 
                 for (int i = 0; i < lidarPacket.Distance.Length; i++)
                 {
-                    bearing = Geo.AddDegreeOnBearing(bearing, 1);
                     Geo.LatLonPosition posLidarRay = Geo.GetPointFromPointBearingAndDistance(robot.LidarPosition.Lat, robot.LidarPosition.Lon, bearing, (lidarPacket.Distance[i] / 100000.0));
 
 
@@ -438,6 +444,7 @@ namespace OzHardwareSimulator.DevicePanel
                     myLine.SnapsToDevicePixels = true;
                     myLine.StrokeThickness = 0.2;
                     LidarLineList.Add(myLine);
+                    bearing = Geo.AddDegreeOnBearing(bearing, 1);
                 }
 
                 foreach (Line line in LidarLineList)
@@ -453,6 +460,7 @@ namespace OzHardwareSimulator.DevicePanel
             {
                 MainCanvas.Children.Remove(line);
             }
+            ObstacleLineList.Clear();
             foreach (LidarDevice.Obstacle obstacle in obstacles)
             {
                 Polygon line = new Polygon();
@@ -491,7 +499,7 @@ namespace OzHardwareSimulator.DevicePanel
                 grid.X1 = xPos;
                 grid.X2 = xPos;
                 grid.Y1 = 0;
-                grid.Y2 = Geo.MaxYInCm;
+                grid.Y2 = Geo.GRID_Y_PIXEL_SIZE;
                 grid.SnapsToDevicePixels = true;
                 grid.StrokeThickness = 1;
                 GridLineList.Add(grid);
@@ -504,7 +512,7 @@ namespace OzHardwareSimulator.DevicePanel
                 Line grid = new Line();
                 grid.Stroke = Brushes.LightGray;
                 grid.X1 = 0;
-                grid.X2 = Geo.MaxXInCm;
+                grid.X2 = Geo.GRID_X_PIXEL_SIZE;
                 grid.Y1 = yPos;
                 grid.Y2 = yPos;
                 grid.SnapsToDevicePixels = true;
