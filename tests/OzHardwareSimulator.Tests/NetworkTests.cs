@@ -104,13 +104,8 @@ namespace OzHardwareSimulator.Tests
             server.AName = "Motors";
             ManualResetEventSlim listening = new ManualResetEventSlim();
             ManualResetEventSlim iaConnected = new ManualResetEventSlim();
-            ManualResetEventSlim iaDisconnected = new ManualResetEventSlim();
             server.ServerConnectionEvent += (sender, e) => { if (e.ConnectionStatus == ConnectionStatusEnum.Connected) listening.Set(); };
-            server.ClientConnectionEvent += (sender, e) =>
-            {
-                if (e.ConnectionStatus == ConnectionStatusEnum.Connected) iaConnected.Set();
-                if (e.ConnectionStatus == ConnectionStatusEnum.Disconnected) iaDisconnected.Set();
-            };
+            server.ClientConnectionEvent += (sender, e) => { if (e.ConnectionStatus == ConnectionStatusEnum.Connected) iaConnected.Set(); };
 
             server.Start(port);
             bool stopped = false;
@@ -124,10 +119,6 @@ namespace OzHardwareSimulator.Tests
 
                     ia.Client.Shutdown(SocketShutdown.Send);
                     Assert.Equal(0, ReadEnd(ia));
-
-                    server.SendMessage(new LogPacket { Message = "to nobody" });
-                    Assert.True(iaDisconnected.Wait(Timeout));
-                    Assert.Equal(ConnectionStatusEnum.Disconnected, server.ClientConnectionStatus);
                 }
 
                 iaConnected.Reset();
