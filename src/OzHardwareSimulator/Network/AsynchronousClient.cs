@@ -251,8 +251,8 @@ namespace OzHardwareSimulator.Network
             catch (Exception e)
             {
                 ((Socket)ar.AsyncState).Close();
-                OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, e.Message));
                 connectDone.Set();
+                OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Error, null, e.Message));
             }
         }
 
