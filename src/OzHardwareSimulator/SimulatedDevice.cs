@@ -45,7 +45,7 @@ namespace OzHardwareSimulator
             BasePanel.SimulatedDevice = this;
             
             
-            this.IAServer.AName = basePanel.TitleText;
+            this.IAServer.DeviceName = basePanel.TitleText;
             
         }
 

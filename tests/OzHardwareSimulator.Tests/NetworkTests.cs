@@ -44,7 +44,7 @@ namespace OzHardwareSimulator.Tests
         {
             int port = FreePort();
             SynchronousSocketListener server = new SynchronousSocketListener();
-            server.AName = "Motors";
+            server.DeviceName = "Motors";
             ManualResetEventSlim listening = new ManualResetEventSlim();
             ManualResetEventSlim iaConnected = new ManualResetEventSlim();
             BlockingCollection<BasePacket> received = new BlockingCollection<BasePacket>();
@@ -101,7 +101,7 @@ namespace OzHardwareSimulator.Tests
         {
             int port = FreePort();
             SynchronousSocketListener server = new SynchronousSocketListener();
-            server.AName = "Motors";
+            server.DeviceName = "Motors";
             ManualResetEventSlim listening = new ManualResetEventSlim();
             ManualResetEventSlim iaConnected = new ManualResetEventSlim();
             server.ServerConnectionEvent += (sender, e) => { if (e.ConnectionStatus == ConnectionStatusEnum.Connected) listening.Set(); };

@@ -552,12 +552,12 @@ namespace OzHardwareSimulator.Network
         }
 
         /// <summary>
-        /// Gets or sets the name of the application.
+        /// Gets or sets the name of the device.
         /// </summary>
         /// <value>
-        /// The name of the application.
+        /// The name of the device.
         /// </value>
-        public string AName
+        public string DeviceName
         {
             get;
             set;
@@ -612,7 +612,7 @@ namespace OzHardwareSimulator.Network
                 while (true)
                 {
 
-                    if (this.AName.Equals("GPS"))
+                    if (this.DeviceName.Equals("GPS"))
                     {
                         Console.WriteLine("GPS");
                     }
@@ -634,7 +634,7 @@ namespace OzHardwareSimulator.Network
                     Console.WriteLine(" this.LastTcpClient.ToString() : " + this.LastTcpClient.ToString());
                     Console.WriteLine("this.LastTcpClient.GetStream() is null ? : " + (this.LastTcpClient.GetStream() == null));
 
-                    if (this.AName.Equals("GPS"))
+                    if (this.DeviceName.Equals("GPS"))
                     {
                         Console.WriteLine("GPS");
                     }
@@ -646,7 +646,7 @@ namespace OzHardwareSimulator.Network
                     OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Connected, ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString(),null));
 
 
-                    if (this.AName.Equals("GPS"))
+                    if (this.DeviceName.Equals("GPS"))
                     {
                         Console.WriteLine("GPS");
                     }
@@ -657,7 +657,7 @@ namespace OzHardwareSimulator.Network
             {
                 Console.WriteLine("StartListening : " + e.Message);
 
-                if (this.AName.Equals("GPS"))
+                if (this.DeviceName.Equals("GPS"))
                 {
                     Console.WriteLine("GPS");
                 }
@@ -715,7 +715,7 @@ namespace OzHardwareSimulator.Network
             }
             finally
             {
-                if (this.AName.Equals("GPS"))
+                if (this.DeviceName.Equals("GPS"))
                 {
                     Console.WriteLine("GPS");
                 }
