@@ -90,11 +90,11 @@ namespace OzHardwareSimulator.Common
             LatLonPosition point1LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 90, (0.00001 / pixelByCmForX));
             LatLonPosition point2LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 0, (0.00001 / pixelByCmForY));
 
-            double oneMeterLonInPixel = point1LatLon.Lon - OriginLon;
-            double oneMeterLatInPixel = point2LatLon.Lat - OriginLat;
+            double lonDegreesPerPixel = point1LatLon.Lon - OriginLon;
+            double latDegreesPerPixel = point2LatLon.Lat - OriginLat;
 
-            pos = new LatLonPosition(OriginLat + ((GRID_Y_PIXEL_SIZE - y) * oneMeterLatInPixel),
-                OriginLon + (x * oneMeterLonInPixel));
+            pos = new LatLonPosition(OriginLat + ((GRID_Y_PIXEL_SIZE - y) * latDegreesPerPixel),
+                OriginLon + (x * lonDegreesPerPixel));
 
             return pos;
         }
@@ -106,25 +106,25 @@ namespace OzHardwareSimulator.Common
             double pixelByCmForX = GRID_X_PIXEL_SIZE / MaxXInCm;
             double pixelByCmForY = GRID_Y_PIXEL_SIZE / MaxYInCm;
 
-            double latMeter = getDistance2D_KM(OriginLat, OriginLon, lat, (OriginLon)) * 100000;
-            double lonMeter = getDistance2D_KM(OriginLat, OriginLon, OriginLat, (lon)) * 100000;
+            double latDistanceInCm = getDistance2D_KM(OriginLat, OriginLon, lat, (OriginLon)) * 100000;
+            double lonDistanceInCm = getDistance2D_KM(OriginLat, OriginLon, OriginLat, (lon)) * 100000;
 
             if (lon < OriginLon)
             {
-                pos.X = lonMeter * pixelByCmForX * -1;
+                pos.X = lonDistanceInCm * pixelByCmForX * -1;
             }
             else
             {
-                pos.X = lonMeter * pixelByCmForX;
+                pos.X = lonDistanceInCm * pixelByCmForX;
             }
 
             if (lat < OriginLat)
             {
-                pos.Y = (GRID_Y_PIXEL_SIZE) + (latMeter * pixelByCmForY);
+                pos.Y = (GRID_Y_PIXEL_SIZE) + (latDistanceInCm * pixelByCmForY);
             }
             else
             {
-                pos.Y = (GRID_Y_PIXEL_SIZE) - (latMeter * pixelByCmForY);
+                pos.Y = (GRID_Y_PIXEL_SIZE) - (latDistanceInCm * pixelByCmForY);
             }
 
             return pos;

@@ -382,10 +382,10 @@ namespace OzHardwareSimulator.DevicePanel
                 }
 
                 Geo.XYPosition pixel = Geo.GetPixelFromLatLon(robot.RobotCenterPosition.Lat, robot.RobotCenterPosition.Lon);
-                Geo.XYPosition pixel2 = Geo.GetPixelFromLatLon(robot.FrontLeftWheelPosition.Lat, robot.FrontLeftWheelPosition.Lon);
-                Geo.XYPosition pixel3 = Geo.GetPixelFromLatLon(robot.FrontRightWheelPosition.Lat, robot.FrontRightWheelPosition.Lon);
-                Geo.XYPosition pixel4 = Geo.GetPixelFromLatLon(robot.RearLeftWheelPosition.Lat, robot.RearLeftWheelPosition.Lon);
-                Geo.XYPosition pixel5 = Geo.GetPixelFromLatLon(robot.RearRightWheelPosition.Lat, robot.RearRightWheelPosition.Lon);
+                Geo.XYPosition pixelFrontLeft = Geo.GetPixelFromLatLon(robot.FrontLeftWheelPosition.Lat, robot.FrontLeftWheelPosition.Lon);
+                Geo.XYPosition pixelFrontRight = Geo.GetPixelFromLatLon(robot.FrontRightWheelPosition.Lat, robot.FrontRightWheelPosition.Lon);
+                Geo.XYPosition pixelRearLeft = Geo.GetPixelFromLatLon(robot.RearLeftWheelPosition.Lat, robot.RearLeftWheelPosition.Lon);
+                Geo.XYPosition pixelRearRight = Geo.GetPixelFromLatLon(robot.RearRightWheelPosition.Lat, robot.RearRightWheelPosition.Lon);
 
 
                 if (RobotPolygon == null)
@@ -397,11 +397,11 @@ namespace OzHardwareSimulator.DevicePanel
                     RobotPolygon.StrokeThickness = 1;
                 }
                 RobotPolygon.Points = new PointCollection();
-                RobotPolygon.Points.Add(new Point(pixel2.X, pixel2.Y));
-                RobotPolygon.Points.Add(new Point(pixel3.X, pixel3.Y));
-                RobotPolygon.Points.Add(new Point(pixel5.X, pixel5.Y));
-                RobotPolygon.Points.Add(new Point(pixel4.X, pixel4.Y));
-                RobotPolygon.Points.Add(new Point(pixel2.X, pixel2.Y));
+                RobotPolygon.Points.Add(new Point(pixelFrontLeft.X, pixelFrontLeft.Y));
+                RobotPolygon.Points.Add(new Point(pixelFrontRight.X, pixelFrontRight.Y));
+                RobotPolygon.Points.Add(new Point(pixelRearRight.X, pixelRearRight.Y));
+                RobotPolygon.Points.Add(new Point(pixelRearLeft.X, pixelRearLeft.Y));
+                RobotPolygon.Points.Add(new Point(pixelFrontLeft.X, pixelFrontLeft.Y));
             }
             catch (Exception)
             {

@@ -27,8 +27,8 @@ namespace OzHardwareSimulator.device
 
             public void ComputeCenter()
             {
-                var distance = 0.0d;
-                var bearing = 0.0d;
+                var sumLat = 0.0d;
+                var sumLon = 0.0d;
                 // a closed polygon repeats its first point last: count it once
                 var count = Points.Count;
                 if (count > 1 && Points[count - 1].Lat == Points[0].Lat && Points[count - 1].Lon == Points[0].Lon)
@@ -37,10 +37,10 @@ namespace OzHardwareSimulator.device
                 }
                 for (var i = 0; i < count; i++)
                 {
-                    distance += Points[i].Lat;
-                    bearing += Points[i].Lon;
+                    sumLat += Points[i].Lat;
+                    sumLon += Points[i].Lon;
                 }
-                Center = new LatLonPosition(distance/count,bearing/count);
+                Center = new LatLonPosition(sumLat/count,sumLon/count);
                 SizeKm = Geo.getDistance2D_KM(Points[0].Lat, Points[0].Lon, Points[1].Lat, Points[1].Lon);
 
             }
@@ -177,8 +177,8 @@ namespace OzHardwareSimulator.device
                         if (!Obstacles[i].Destroyed && Obstacles[i].Center.Lat >= minLat && Obstacles[i].Center.Lat <= maxLat
                         && Obstacles[i].Center.Lon >= minLon && Obstacles[i].Center.Lon <= maxLon)
                         {
-                            var nBbearing = Geo.GetBearingToNorth(lat,lon,Obstacles[i].Center.Lat,Obstacles[i].Center.Lon);
-                            Boolean bearingOk = Geo.NorthBearingBetween(nBbearing, fromNb, toNb);
+                            var northBearing = Geo.GetBearingToNorth(lat,lon,Obstacles[i].Center.Lat,Obstacles[i].Center.Lon);
+                            Boolean bearingOk = Geo.NorthBearingBetween(northBearing, fromNb, toNb);
                             if (bearingOk)
                             {
                                 long distanceInCm = (long)Obstacles[i].GetDistanceInCmFromPointAndAngle(new LatLonPosition(lat, lon), bearing);
@@ -203,9 +203,9 @@ namespace OzHardwareSimulator.device
             double minDistanceInCm = 400;//distance en cm
             for (var i = 0; i < Obstacles.Count;i++)
             {
-                var nBbearing = Geo.GetBearingToNorth(lat, lon, Obstacles[i].Center.Lat, Obstacles[i].Center.Lon);
-                var fromNb = Geo.AddDegreeOnBearing(nBbearing,-10);
-                var toNb = Geo.AddDegreeOnBearing(nBbearing, 10);
+                var northBearing = Geo.GetBearingToNorth(lat, lon, Obstacles[i].Center.Lat, Obstacles[i].Center.Lon);
+                var fromNb = Geo.AddDegreeOnBearing(northBearing,-10);
+                var toNb = Geo.AddDegreeOnBearing(northBearing, 10);
 
                 var bearingOk = Geo.NorthBearingBetween(bearing,fromNb,toNb);
                 if (bearingOk)
