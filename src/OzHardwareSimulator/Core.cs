@@ -104,7 +104,7 @@ namespace OzHardwareSimulator
 
         #region Obstacles
 
-        public void AddObsctacle(string name, List<Geo.LatLonPosition> points)
+        public void AddObstacle(string name, List<Geo.LatLonPosition> points)
         {
             LidarDevice.Obstacle obstacle = new LidarDevice.Obstacle();
             obstacle.Name = name;
@@ -117,7 +117,7 @@ namespace OzHardwareSimulator
             GpsPanel.DrawObstacles(LidarDevice.Obstacles);
         }
 
-        public void ResetObsctacle()
+        public void ResetObstacle()
         {
             lock (LidarDevice.Obstacles)
             {

@@ -134,7 +134,7 @@ namespace OzHardwareSimulator.device
 
         public void ResetObstacle()
         {
-            Core.ResetObsctacle();
+            Core.ResetObstacle();
      
         }
         public void AddHerbs(double lat, double lon,double size)
@@ -151,7 +151,7 @@ namespace OzHardwareSimulator.device
             list.Add(p3);
             list.Add(p4);
             list.Add(p5);
-            Core.AddObsctacle("Herbs_"+HerbCount++, list);
+            Core.AddObstacle("Herbs_"+HerbCount++, list);
         }
     }
 }
