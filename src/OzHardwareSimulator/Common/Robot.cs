@@ -103,25 +103,25 @@ namespace OzHardwareSimulator.Common
             double widthHalfRobot = WidthCm / 2;
 
             Geo.LatLonPosition robotCenterPosition = Geo.GetPointFromPointBearingAndDistance(latRobotCenterPosition,
-               lonRobotCenterPosition, forwardBearing, ((lengthHalfRobot / 100) / (double)1000));
+               lonRobotCenterPosition, forwardBearing, ((lengthHalfRobot / 100) / 1000));
 
             Geo.LatLonPosition robotLengthCenterReversePosition
                 = Geo.GetPointFromPointBearingAndDistance(latRobotCenterPosition,
-                lonRobotCenterPosition, frontBearing, ((lengthHalfRobot / 100) / (double)1000));
+                lonRobotCenterPosition, frontBearing, ((lengthHalfRobot / 100) / 1000));
 
             Geo.LatLonPosition frontLeftWheelPosition = Geo.GetPointFromPointBearingAndDistance(robotCenterPosition.Lat,
-                robotCenterPosition.Lon, leftBearing, ((widthHalfRobot / 100) / (double)1000));
+                robotCenterPosition.Lon, leftBearing, ((widthHalfRobot / 100) / 1000));
 
             Geo.LatLonPosition frontRightWheelPosition = Geo.GetPointFromPointBearingAndDistance(robotCenterPosition.Lat,
-                robotCenterPosition.Lon, rightBearing, ((widthHalfRobot / 100) / (double)1000));
+                robotCenterPosition.Lon, rightBearing, ((widthHalfRobot / 100) / 1000));
 
             Geo.LatLonPosition rearLeftWheelPosition = Geo.GetPointFromPointBearingAndDistance(
                 robotLengthCenterReversePosition.Lat, robotLengthCenterReversePosition.Lon,
-                leftBearing, ((widthHalfRobot / 100) / (double)1000));
+                leftBearing, ((widthHalfRobot / 100) / 1000));
 
             Geo.LatLonPosition rearRightWheelPosition = Geo.GetPointFromPointBearingAndDistance(
                 robotLengthCenterReversePosition.Lat, robotLengthCenterReversePosition.Lon,
-                rightBearing, ((widthHalfRobot / 100) / (double)1000));
+                rightBearing, ((widthHalfRobot / 100) / 1000));
 
             // no time elapsed: the speeds stay as they were
             if (RobotCenterPosition != null && ts != Ts)
@@ -158,7 +158,7 @@ namespace OzHardwareSimulator.Common
             Bearing = forwardBearing;
             RobotCenterPosition = new Geo.LatLonPosition(latRobotCenterPosition, lonRobotCenterPosition);
             LidarPosition = Geo.GetPointFromPointBearingAndDistance(latRobotCenterPosition,
-               lonRobotCenterPosition, forwardBearing, ((LengthCm / 2) / 100) / (double)1000);
+               lonRobotCenterPosition, forwardBearing, ((LengthCm / 2) / 100) / 1000);
             FrontLeftWheelPosition = frontLeftWheelPosition;
             FrontRightWheelPosition = frontRightWheelPosition;
             RearLeftWheelPosition = rearLeftWheelPosition;

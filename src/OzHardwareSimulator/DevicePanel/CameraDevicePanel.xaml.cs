@@ -23,8 +23,8 @@ namespace OzHardwareSimulator.DevicePanel
             {
                 if (packet != null)
                 {
-                    WriteableBitmap wb = new WriteableBitmap((int)packet.Width, (int)packet.Height, 96.0, 96.0, System.Windows.Media.PixelFormats.Rgb24, null);
-                    wb.WritePixels(new Int32Rect(0, 0, (int)packet.Width, (int)packet.Height), packet.RawImage, (int)packet.Width * 3, 0);
+                    WriteableBitmap wb = new WriteableBitmap(packet.Width, packet.Height, 96.0, 96.0, System.Windows.Media.PixelFormats.Rgb24, null);
+                    wb.WritePixels(new Int32Rect(0, 0, packet.Width, packet.Height), packet.RawImage, packet.Width * 3, 0);
                     this.CameraImage.Source = wb;
                     String tsString = packet.Time.ToString("yyyy'/'MM'/'dd") + " " + packet.Time.ToString("HH:mm:ss:fff"); ;
                     this.TsTextBox.Text = tsString;

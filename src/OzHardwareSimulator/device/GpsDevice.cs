@@ -21,7 +21,7 @@ namespace OzHardwareSimulator.device
             LastHardwarePacket.Lon = Common.Common.LON_ORIGIN;
             LastHardwarePacket.Alt = 100;
             LastHardwarePacket.Time = DateTime.UtcNow.Ticks/10000;
-            LastHardwarePacket.Quality = (byte)6;
+            LastHardwarePacket.Quality = 6;
             LastHardwarePacket.NumberOfSat = 10;
             LastHardwarePacket.GroundSpeed = 0.0;
         }
@@ -59,7 +59,7 @@ namespace OzHardwareSimulator.device
 
                 while (!SimulationAskedStop)
                 {
-                    LastHardwarePacket.Quality = (byte)3;
+                    LastHardwarePacket.Quality = 3;
                     LastHardwarePacket.NumberOfSat = 10;
                     GpsPacket p = new GpsPacket();
                     bool goFar = false;
@@ -106,7 +106,7 @@ namespace OzHardwareSimulator.device
                     p.NumberOfSat = (byte) (r.NextDouble()*5+5);
                     if (goFar)
                     {
-                        p.Quality = (byte)3;
+                        p.Quality = 3;
                         p.NumberOfSat -= 2;
                     }
                     p.GroundSpeed = LastHardwarePacket.GroundSpeed;

@@ -247,12 +247,12 @@ namespace OzHardwareSimulator.device
 
 			    if ((i > 45) && (i < 226))
 			    {
-	                lidarPacket.Albedo[i] = (byte)100;
-	                lidarPacket.Distance[i] = (ushort)GetMinObstacleDistanceInCm(lat, lon, lBearing);
+	                lidarPacket.Albedo[i] = 100;
+	                lidarPacket.Distance[i] = GetMinObstacleDistanceInCm(lat, lon, lBearing);
 			    }
 			    else
 			    { 
-	                lidarPacket.Albedo[i] = (byte)100;
+	                lidarPacket.Albedo[i] = 100;
 	                lidarPacket.Distance[i] = 0;
 			    }
                 lBearing++;

@@ -59,7 +59,7 @@ namespace OzHardwareSimulator.device
                 LastPacket = CurrentPacket;
 
                 CurrentPacket = (MotorsCommandPacket)packet;
-                ((BasePacket)CurrentPacket).Time = DateTime.UtcNow;
+                CurrentPacket.Time = DateTime.UtcNow;
 
             }
         }

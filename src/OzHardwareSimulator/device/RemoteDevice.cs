@@ -93,20 +93,20 @@ namespace OzHardwareSimulator.device
                         rp.R1 = RB;
                         rp.R3 = PX;
                         //Accelerometers
-                        rp.AccelX = (byte)0;
-                        rp.AccelY = (byte)0;
-                        rp.AccelZ = (byte)0;
+                        rp.AccelX = 0;
+                        rp.AccelY = 0;
+                        rp.AccelZ = 0;
                         //Gyroscopes
-                        rp.GyroX = (byte)0;
-                        rp.GyroY = (byte)0;
-                        rp.GyroZ = (byte)0;
+                        rp.GyroX = 0;
+                        rp.GyroY = 0;
+                        rp.GyroZ = 0;
 
                         //other
                         rp.Share = false;
                         rp.Option = false;
                         rp.Ps = false;
                         rp.Usb = false;
-                        rp.Battery = (byte)8;
+                        rp.Battery = 8;
                         if (rp.Triangle)
                         {
                             Console.WriteLine("Triangle pressed");
