@@ -82,8 +82,6 @@ namespace OzHardwareSimulator.Common
 
         public static LatLonPosition GetLatLonFromPixel(double x, double y)
         {
-            LatLonPosition pos = null;
-
             double pixelByCmForX = GRID_X_PIXEL_SIZE / MaxXInCm;
             double pixelByCmForY = GRID_Y_PIXEL_SIZE / MaxYInCm;
 
@@ -93,10 +91,8 @@ namespace OzHardwareSimulator.Common
             double lonDegreesPerPixel = point1LatLon.Lon - OriginLon;
             double latDegreesPerPixel = point2LatLon.Lat - OriginLat;
 
-            pos = new LatLonPosition(OriginLat + ((GRID_Y_PIXEL_SIZE - y) * latDegreesPerPixel),
+            return new LatLonPosition(OriginLat + ((GRID_Y_PIXEL_SIZE - y) * latDegreesPerPixel),
                 OriginLon + (x * lonDegreesPerPixel));
-
-            return pos;
         }
 
         public static XYPosition GetPixelFromLatLon(double lat, double lon)
@@ -160,8 +156,7 @@ namespace OzHardwareSimulator.Common
             double a = Math.Pow(Math.Sin(dLat / 2.0), 2.0) + Math.Cos((lat1) * d2r) * Math.Cos((lat2) * d2r)
                 * Math.Pow(Math.Sin(dLong / 2.0), 2.0);
             double c = 2.0 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1.0 - a));
-            double d = 6367 * c;
-            return d;
+            return 6367 * c;
         }
 
         //Calc side of triangle from an angle and another side
@@ -182,18 +177,14 @@ namespace OzHardwareSimulator.Common
             // lat2 -> readian
             // long1 -> readian
             // long2 -> readian
-            // dst -> the same unit passed in through radius
-            double dst;
-            dst = radius * (Math.Acos(Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) *
+            // result -> the same unit passed in through radius
+            return radius * (Math.Acos(Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) *
             Math.Cos(lat2) * Math.Cos(long2 - long1))));
-            return dst;
         }
 
         //Each time 2 points are registered compute speed 
         public static double getSpeedKMH(DateTime lastTime, double lastLat, double lastLon, DateTime actualTime, double actualLat, double actualLon)
         {
-            double speed = 0;
-
             double km = getDistance2D_KM(lastLat, lastLon, actualLat, actualLon);
 
 
@@ -212,9 +203,7 @@ namespace OzHardwareSimulator.Common
                 return 0;
             }
 
-            speed = (1 / t) * km;
-
-            return speed;
+            return (1 / t) * km;
         }
 
         public static double GetBearingToNorth(double lastLat, double lastLon, double currentLat, double currentLon)

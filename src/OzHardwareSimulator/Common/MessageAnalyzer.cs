@@ -32,14 +32,12 @@ namespace OzHardwareSimulator.Common
 
             String[] couples = rawMessage.Split(SEPARATOR);
             String[] splited;
-            KeyValue kv;
             foreach (String s in couples)
             {
                 splited = s.Split(ASSIGNATOR);
                 if (splited != null && splited.Length == 2)
                 {
-                    kv = new KeyValue(splited[0], splited[1]);
-                    keyValueList.Add(kv);
+                    keyValueList.Add(new KeyValue(splited[0], splited[1]));
                 }
             }
 

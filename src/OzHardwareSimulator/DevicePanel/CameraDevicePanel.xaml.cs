@@ -26,8 +26,7 @@ namespace OzHardwareSimulator.DevicePanel
                     WriteableBitmap wb = new WriteableBitmap(packet.Width, packet.Height, 96.0, 96.0, System.Windows.Media.PixelFormats.Rgb24, null);
                     wb.WritePixels(new Int32Rect(0, 0, packet.Width, packet.Height), packet.RawImage, packet.Width * 3, 0);
                     this.CameraImage.Source = wb;
-                    String tsString = packet.Time.ToString("yyyy'/'MM'/'dd") + " " + packet.Time.ToString("HH:mm:ss:fff"); ;
-                    this.TsTextBox.Text = tsString;
+                    this.TsTextBox.Text = packet.Time.ToString("yyyy'/'MM'/'dd") + " " + packet.Time.ToString("HH:mm:ss:fff");
                 }
             }
             catch (Exception e)
