@@ -106,8 +106,8 @@ namespace OzHardwareSimulator.device
             var pas = (eLon- wLon)/precision;
             var indice = lon-wLon;
             var times = indice/pas;
-            var casey = (int)(times/pas);
-            return casey;
+            var casex = (int)(times/pas);
+            return casex;
         }
         public void prepareSquareOptimisation(LatLonPosition origin, double maxXInCm,double maxYInCm)
         {
