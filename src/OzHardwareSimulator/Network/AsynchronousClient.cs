@@ -263,7 +263,7 @@ namespace OzHardwareSimulator.Network
                 StateObject state = new StateObject();
                 state.workSocket = client;
 
-                client.BeginReceive(state.buffer, 0, 65536, SocketFlags.None,
+                client.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None,
                     new AsyncCallback(ReceiveCallback), state);
             }
             catch (Exception e)
@@ -296,7 +296,7 @@ namespace OzHardwareSimulator.Network
                         Codec.CurrentBasePacketList.Clear();
                     }
 
-                    client.BeginReceive(state.buffer, 0, 65536, SocketFlags.None,
+                    client.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None,
                      new AsyncCallback(ReceiveCallback), state);
 
                     state.usedBytes += bytesRead;
