@@ -684,13 +684,13 @@ namespace OzHardwareSimulator.Network
                     {
                         this.LastClientHandler.Shutdown(SocketShutdown.Both);
                     }
-                    catch (Exception e2) { }
+                    catch (Exception) { }
 
                     try
                     {
                         this.LastClientHandler.Close();
                     }
-                    catch (Exception e3) { }
+                    catch (Exception) { }
 
                     try
                     {
@@ -699,7 +699,7 @@ namespace OzHardwareSimulator.Network
                             this.Listener.Shutdown(SocketShutdown.Both);
                         }
                     }
-                    catch (Exception e4) { }
+                    catch (Exception) { }
 
                     try
                     {
@@ -708,7 +708,7 @@ namespace OzHardwareSimulator.Network
                             this.Listener.Close();
                         }
                     }
-                    catch (Exception e5) { }
+                    catch (Exception) { }
                 }
 
                 OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, ""));
