@@ -511,8 +511,8 @@ namespace OzHardwareSimulator.Network
         {
             try
             {
-                OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnecting, null));
-                OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnecting, null, ""));
+                OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnecting, null));
+                OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnecting, null, ""));
 
                 if (this.Listener != null)
                 {
@@ -530,12 +530,12 @@ namespace OzHardwareSimulator.Network
                 }
                 this.LastTcpClients.Clear();
 
-                OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null));
-                OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
+                OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null));
+                OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
             }
             catch (Exception e)
             {
-                OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Error, e.Message));
+                OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Error, e.Message));
             }
         }
 
@@ -599,7 +599,7 @@ namespace OzHardwareSimulator.Network
         /// </summary>
         private void StartListening()
         {
-            OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Connecting, null));
+            OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Connecting, null));
 
             try
             {
@@ -607,7 +607,7 @@ namespace OzHardwareSimulator.Network
                 //// Par TCPListener
                 this.TcpListener = new TcpListener(IPAddress.Any, this.Port);
                 this.TcpListener.Start();
-                OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Connected, null));
+                OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Connected, null));
 
                 while (true)
                 {
@@ -643,7 +643,7 @@ namespace OzHardwareSimulator.Network
                     this.LastClientThread = new Thread(HandleClientComm);
                     this.LastClientThread.Start(client);
 
-                    OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Connected, ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString(),null));
+                    OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Connected, ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString(),null));
 
 
                     if (this.DeviceName.Equals("GPS"))
@@ -675,7 +675,7 @@ namespace OzHardwareSimulator.Network
                 if (this.ServerConnectionStatus != ConnectionStatusEnum.Disconnected
                     && this.ServerConnectionStatus != ConnectionStatusEnum.Disconnecting)
                 {
-                    OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Error, e.Message));
+                    OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Error, e.Message));
                 }
 
                 if (this.LastClientHandler != null)
@@ -711,7 +711,7 @@ namespace OzHardwareSimulator.Network
                     catch (Exception) { }
                 }
 
-                OnServerConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, ""));
+                OnServerConnectionEvent(new ServerConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, ""));
             }
             finally
             {
@@ -744,7 +744,7 @@ namespace OzHardwareSimulator.Network
 
                 this.LastNetworkStream = netStream;
 
-                OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(
+                OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(
                                                 ConnectionStatusEnum.Connected,
                                                 ((IPEndPoint)tcpClient.Client.RemoteEndPoint).Address.ToString(),
                                                 null));
@@ -836,7 +836,7 @@ namespace OzHardwareSimulator.Network
                         this.LastTcpClient.Close();
                         this.LastNetworkStream.Close();
 
-                        OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
+                        OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
                     }
                     return;
                 }
@@ -922,7 +922,7 @@ namespace OzHardwareSimulator.Network
                     {
                     }
 
-                    OnClientConnectionEvent(new OzHardwareSimulator.Network.SynchronousSocketListener.ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
+                    OnClientConnectionEvent(new ClientConnectionEventHandlerArgs(ConnectionStatusEnum.Disconnected, null, ""));
                 }
             }
         }

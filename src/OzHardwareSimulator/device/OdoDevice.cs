@@ -39,12 +39,12 @@ namespace OzHardwareSimulator.device
 
 
 
-        protected override void IAPacketReceived(NaioProtocolCodec.Packet.BasePacket packet)
+        protected override void IAPacketReceived(BasePacket packet)
         {
            
         }
 
-        protected override void HardwarePacketReceived(NaioProtocolCodec.Packet.BasePacket packet)
+        protected override void HardwarePacketReceived(BasePacket packet)
         {
            
             LastHardwarePacket = (OdoPacket)packet;
