@@ -48,19 +48,19 @@ namespace OzHardwareSimulator.device
                         var POVs = joystick.State.GetPointOfViewControllers();
 
 
-                        int RZ = joystick.State.RotationX;
-                        int SL = joystick.State.RotationY;
-                        double LS = joystick.State.X;
-                        double LT = joystick.State.Y;
-                        if (Math.Abs(LS) < 10) LS = 0;
-                        if (Math.Abs(LT) < 10) LT = 0;
+                        int L2 = joystick.State.RotationX;
+                        int R2 = joystick.State.RotationY;
+                        double LX = joystick.State.X;
+                        double LY = joystick.State.Y;
+                        if (Math.Abs(LX) < 10) LX = 0;
+                        if (Math.Abs(LY) < 10) LY = 0;
 
-                        bool PY = Buttons[10];
-                        double SY = joystick.State.Z;
-                        double SX = joystick.State.RotationZ;
-                        if (Math.Abs(SY) < 10) SY = 0;
-                        if (Math.Abs(SX) < 10) SX = 0;
-                        bool PX = Buttons[11];
+                        bool L3 = Buttons[10];
+                        double RX = joystick.State.Z;
+                        double RY = joystick.State.RotationZ;
+                        if (Math.Abs(RX) < 10) RX = 0;
+                        if (Math.Abs(RY) < 10) RY = 0;
+                        bool R3 = Buttons[11];
                         bool LB = Buttons[4];
                         bool RB = Buttons[5];
                         bool B1 = Buttons[0];
@@ -73,10 +73,10 @@ namespace OzHardwareSimulator.device
                         if (POVs[0] == 27000) LEFT = true;
                         if (POVs[0] == 9000) RIGHT = true;
                         var rp = new RemotePacket();
-                        rp.LeftAnalogY = (byte)(LT * 1.27 + 127);
-                        rp.LeftAnalogX = (byte)(LS * 1.27 + 127);
-                        rp.RightAnalogY = (byte)(SX * 1.27 + 127);
-                        rp.RightAnalogX = (byte)(SY * 1.27 + 127);
+                        rp.LeftAnalogY = (byte)(LY * 1.27 + 127);
+                        rp.LeftAnalogX = (byte)(LX * 1.27 + 127);
+                        rp.RightAnalogY = (byte)(RY * 1.27 + 127);
+                        rp.RightAnalogX = (byte)(RX * 1.27 + 127);
 
                         rp.LeftPadRight = RIGHT;
                         rp.LeftPadDown = DOWN;
@@ -86,12 +86,12 @@ namespace OzHardwareSimulator.device
                         rp.Cross = B2;
                         rp.Circle = B3;
                         rp.Triangle = B4;
-                        rp.L2 = (byte)(RZ * 1.27 + 127);
-                        rp.R2 = (byte)(SL * 1.27 + 127);
+                        rp.L2 = (byte)(L2 * 1.27 + 127);
+                        rp.R2 = (byte)(R2 * 1.27 + 127);
                         rp.L1 = LB;
-                        rp.L3 = PY;
+                        rp.L3 = L3;
                         rp.R1 = RB;
-                        rp.R3 = PX;
+                        rp.R3 = R3;
                         //Accelerometers
                         rp.AccelX = 0;
                         rp.AccelY = 0;
