@@ -85,11 +85,11 @@ namespace OzHardwareSimulator.Common
             double pixelByCmForX = GRID_X_PIXEL_SIZE / MaxXInCm;
             double pixelByCmForY = GRID_Y_PIXEL_SIZE / MaxYInCm;
 
-            LatLonPosition point1LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 90, (0.00001 / pixelByCmForX));
-            LatLonPosition point2LatLon = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 0, (0.00001 / pixelByCmForY));
+            LatLonPosition onePixelEast = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 90, (0.00001 / pixelByCmForX));
+            LatLonPosition onePixelNorth = GetPointFromPointBearingAndDistance(OriginLat, OriginLon, 0, (0.00001 / pixelByCmForY));
 
-            double lonDegreesPerPixel = point1LatLon.Lon - OriginLon;
-            double latDegreesPerPixel = point2LatLon.Lat - OriginLat;
+            double lonDegreesPerPixel = onePixelEast.Lon - OriginLon;
+            double latDegreesPerPixel = onePixelNorth.Lat - OriginLat;
 
             return new LatLonPosition(OriginLat + ((GRID_Y_PIXEL_SIZE - y) * latDegreesPerPixel),
                 OriginLon + (x * lonDegreesPerPixel));
